@@ -9,6 +9,7 @@ using System.IO;
 
 namespace Fensatix.Interact.Server
 {
+    [Table("Voicemail")]
     public class InboundVoicemail : InboundVoicemailGen, VoicemailListItem
     {
         public InboundVoicemail()
@@ -144,6 +145,8 @@ namespace Fensatix.Interact.Server
             {
                 bool d = ad.Delete();
             }
+            cachedAudioData = null;
+            cachedAudioFile = null;
             base.setAttachedAudioId(p_AttachedAudioId);
         }
 
@@ -154,6 +157,8 @@ namespace Fensatix.Interact.Server
             {
                 bool d = ad.Delete();
             }
+            cachedAudioData = null;
+            cachedAudioFile = null;
             base.setAttachedAudioIdNull();
         }
 

@@ -14,16 +14,16 @@ namespace InteractDB.Migrations
         protected override void Up(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.AddColumn<bool>(
-                name: "Pinned",
-                table: "Email",
+                name: StringTable.GetString(11388),
+                table: StringTable.GetString(9534),
                 nullable: true);
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.DropColumn(
-                name: "Pinned",
-                table: "Email");
+                name: StringTable.GetString(11388),
+                table: StringTable.GetString(9534));
         }
 
         protected override void BuildTargetModel(ModelBuilder modelBuilder)

@@ -13,13 +13,25 @@ namespace InteractDB.Migrations
         protected override void Up(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.AddColumn<string>(
-                name: "DeviceName",
-                table: "TWCamera",
+                name: StringTable.GetString(11650),
+                table: StringTable.GetString(9596),
                 nullable: true);
 
             migrationBuilder.AddColumn<bool>(
-                name: "AdminMode",
-                table: "TWCalibration2D",
+                name: StringTable.GetString(11693),
+                table: StringTable.GetString(9534),
+                nullable: false,
+                defaultValue: false);
+
+            migrationBuilder.AddColumn<bool>(
+                name: StringTable.GetString(11537),
+                table: StringTable.GetString(9534),
+                nullable: false,
+                defaultValue: false);
+
+            migrationBuilder.AddColumn<bool>(
+                name: StringTable.GetString(11586),
+                table: StringTable.GetString(9623),
                 nullable: false,
                 defaultValue: false);
         }
@@ -27,12 +39,20 @@ namespace InteractDB.Migrations
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.DropColumn(
-                name: "DeviceName",
-                table: "TWCamera");
+                name: StringTable.GetString(11650),
+                table: StringTable.GetString(9596));
 
             migrationBuilder.DropColumn(
-                name: "AdminMode",
-                table: "TWCalibration2D");
+                name: StringTable.GetString(11693),
+                table: StringTable.GetString(9534));
+
+            migrationBuilder.DropColumn(
+                name: StringTable.GetString(11537),
+                table: StringTable.GetString(9534));
+
+            migrationBuilder.DropColumn(
+                name: StringTable.GetString(11586),
+                table: StringTable.GetString(9623));
         }
 
         protected override void BuildTargetModel(ModelBuilder modelBuilder)

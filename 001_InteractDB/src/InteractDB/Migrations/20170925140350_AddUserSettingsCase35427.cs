@@ -23,15 +23,15 @@ namespace InteractDB.Migrations
         {
 
             migrationBuilder.AddColumn<bool>(
-                name: "IsMappingTab",
-                table: "UserSettings",
+                name: StringTable.GetString(11840),
+                table: StringTable.GetString(9534),
                 nullable: false,
                 defaultValue: false);
 
 
 
             migrationBuilder.CreateTable(
-                name: "__EFMigrationsHistory",
+                name: StringTable.GetString(11899),
                 columns: table => new
                 {
 
@@ -44,7 +44,7 @@ namespace InteractDB.Migrations
                 constraints: table =>
                 {
 
-                    table.PrimaryKey("PK___EFMigrationsHistory", x => new { x.UserName, x.Key });
+                    table.PrimaryKey("PK_UserSettings", x => new { x.UserName, x.Key });
                 });
         }
 
@@ -53,11 +53,11 @@ namespace InteractDB.Migrations
         protected override void Down(MigrationBuilder migrationBuilder)
         {
 
-            migrationBuilder.DropTable("__EFMigrationsHistory");
+            migrationBuilder.DropTable(StringTable.GetString(11899));
 
 
 
-            migrationBuilder.DropColumn("IsMappingTab", "UserSettings");
+            migrationBuilder.DropColumn(StringTable.GetString(11840), StringTable.GetString(9534));
         }
 
 

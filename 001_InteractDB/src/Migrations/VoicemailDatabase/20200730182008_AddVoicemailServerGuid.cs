@@ -13,14 +13,14 @@ namespace InteractDB.Migrations.VoicemailDatabaseMigrations
 
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            migrationBuilder.AddColumn<string>("ServerVoicemailId", "Voicemail", nullable: true);
-            migrationBuilder.AddColumn<string>("ServerVoicemailId", "Contact", nullable: true);
+            migrationBuilder.AddColumn<string>("_ServerGuid", "Voicemail", nullable: true);
+            migrationBuilder.AddColumn<string>("_ServerGuid", "AudioData", nullable: true);
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            migrationBuilder.DropColumn("ServerVoicemailId", "Voicemail");
-            migrationBuilder.DropColumn("ServerVoicemailId", "Contact");
+            migrationBuilder.DropColumn("_ServerGuid", "Voicemail");
+            migrationBuilder.DropColumn("_ServerGuid", "AudioData");
         }
 
         protected override void BuildTargetModel(ModelBuilder modelBuilder)

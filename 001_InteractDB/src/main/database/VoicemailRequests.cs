@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 namespace Fensatix.Interact.Server
 {
 
@@ -9,6 +10,26 @@ public class AppendToRecordedBlobRequest : VoicemailSrpcRequest
 	private long rawChunkStartOffset;
 	private bool isEndOfBlob;
 	private AppendToBlobRequestListener listener;
+
+	[DataContract]
+	private class JSONRequest
+	{
+		[DataMember(Name = "sessionID")]
+		internal long sessionID;
+		[DataMember(Name = "rawChunkStartOffset")]
+		internal long rawChunkStartOffset;
+		[DataMember(Name = "isEndOfBlob")]
+		internal bool isEndOfBlob;
+		[DataMember(Name = "encodedChunkBase64")]
+		internal String encodedChunkBase64;
+	}
+
+	[DataContract]
+	public class JSONResult : VoicemailSrpcRequest.JSONResultBase
+	{
+		[DataMember(Name = "bytesAppended")]
+		internal int bytesAppended { get; set; }
+	}
 
 	public interface AppendToBlobRequestListener
 	{
@@ -29,6 +50,29 @@ public class AppendToRecordedBlobRequest : VoicemailSrpcRequest
 	protected override String GetCommand()
 	{
 		return "APPEND_TO_RECORDED_BLOB";
+	}
+
+	protected override Type getJsonResultType()
+	{
+		return typeof(JSONResult);
+	}
+
+	protected override object getRequestJson()
+	{
+		JSONRequest jsonRequest = new JSONRequest();
+		jsonRequest.sessionID = sessionId;
+		jsonRequest.rawChunkStartOffset = rawChunkStartOffset;
+		jsonRequest.isEndOfBlob = isEndOfBlob;
+		jsonRequest.encodedChunkBase64 = Convert.ToBase64String(chunkData);
+		return jsonRequest;
+	}
+
+	protected override void processResponseJson(object obj)
+	{
+		if (obj is JSONResult && this.listener != null)
+		{
+			listener.onBlobAppend(((JSONResult) obj).bytesAppended);
+		}
 	}
 
 	public override void onException(Exception exception)

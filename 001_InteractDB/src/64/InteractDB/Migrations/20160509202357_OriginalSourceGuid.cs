@@ -9,7 +9,7 @@ namespace InteractDB.Migrations
         {
             migrationBuilder.AddColumn<string>(
                 name: "OriginalSourceGuid",
-                table: "DBProtein",
+                table: "Contact",
                 nullable: true);
         }
 
@@ -17,7 +17,7 @@ namespace InteractDB.Migrations
         {
             migrationBuilder.DropColumn(
                 name: "OriginalSourceGuid",
-                table: "DBProtein");
+                table: "Contact");
         }
     }
 }

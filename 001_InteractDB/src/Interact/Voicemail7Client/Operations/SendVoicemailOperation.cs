@@ -5,6 +5,7 @@ namespace Fensatix.Interact.Server
     using System;
     using System.IO;
     using System.Linq;
+    using System.Text;
 
     /// <summary>
     /// operation for sending up voicemail audio
@@ -46,6 +47,11 @@ namespace Fensatix.Interact.Server
         /// </summary>
         private SliceBuffer fileToSend;
 
+        /// <summary>
+        /// The sample rate that the server takes, 16 kHz.
+        /// </summary>
+        private const int SAMPLE_RATE = 16000;
+
         public SendVoicemailOperation( FileInfo recordedAudioFile, FileInfo attachmentAudioFile, string[] recipientExtensions, VoicemailOperationDispatcher.VoicemailSendListener listener )
         {
             this.recordedAudioFile = recordedAudioFile;
@@ -64,6 +70,69 @@ namespace Fensatix.Interact.Server
 
         private void convertSampleRate16kz()
         {
+            this.fileToSend.appendByCopy(readSamples16kHz(this.recordedAudioFile));
+            if (this.attachmentAudioFile != null)
+            {
+                this.fileToSend.appendByCopy(readSamples16kHz(this.attachmentAudioFile));
+            }
+        }
+
+        /// <summary>
+        /// Reads the samples of a 16-bit mono PCM WAV file, converted to 16 kHz when it was recorded at another rate.
+        /// </summary>
+        /// <param name="wavFile">the WAV file</param>
+        /// <returns>raw 16 kHz samples</returns>
+        private static byte[] readSamples16kHz(FileInfo wavFile)
+        {
+            byte[] wav = File.ReadAllBytes(wavFile.FullName);
+            int sampleRate = SAMPLE_RATE;
+            byte[] samples = new byte[0];
+
+            // chunks follow "RIFF", the size and "WAVE"
+            int offset = 12;
+            while (offset + 8 <= wav.Length)
+            {
+                string chunkId = Encoding.ASCII.GetString(wav, offset, 4);
+                int chunkSize = BitConverter.ToInt32(wav, offset + 4);
+                int body = offset + 8;
+                if (chunkId == "fmt ")
+                {
+                    sampleRate = BitConverter.ToInt32(wav, body + 4);
+                }
+                else if (chunkId == "data")
+                {
+                    samples = new byte[Math.Min(chunkSize, wav.Length - body)];
+                    Array.Copy(wav, body, samples, 0, samples.Length);
+                }
+                offset = body + chunkSize + (chunkSize & 1);
+            }
+
+            return sampleRate == SAMPLE_RATE ? samples : resample(samples, sampleRate);
+        }
+
+        /// <summary>
+        /// Converts 16-bit samples to 16 kHz by linear interpolation.
+        /// </summary>
+        /// <param name="samples">16-bit little endian samples</param>
+        /// <param name="sampleRate">their sample rate</param>
+        /// <returns>16 kHz samples</returns>
+        private static byte[] resample(byte[] samples, int sampleRate)
+        {
+            int count = samples.Length / 2;
+            int resampledCount = (int)((long)count * SAMPLE_RATE / sampleRate);
+            byte[] resampled = new byte[resampledCount * 2];
+            for (int i = 0; i < resampledCount; i++)
+            {
+                double position = (double)i * sampleRate / SAMPLE_RATE;
+                int index = (int)position;
+                short first = BitConverter.ToInt16(samples, index * 2);
+                short second = index + 1 < count ? BitConverter.ToInt16(samples, (index + 1) * 2) : first;
+                short value = (short)Math.Round(first + (second - first) * (position - index));
+                resampled[i * 2] = (byte)value;
+                resampled[i * 2 + 1] = (byte)(value >> 8);
+            }
+
+            return resampled;
         }
 
         /// <summary>
@@ -92,6 +161,10 @@ namespace Fensatix.Interact.Server
         /// </summary>
         private void writeNext()
         {
+            int length = Math.Min(this.recordedBlobMaxRawSegmentSize, this.fileToSend.size() - this.bytesWrittenSoFar);
+            bool isEndOfBlob = this.bytesWrittenSoFar + length == this.fileToSend.size();
+            var request = new AppendToRecordedBlobRequest(this.getSessionId(), this.fileToSend.getRange(this.bytesWrittenSoFar, length), this.bytesWrittenSoFar, isEndOfBlob, this);
+            request.start();
         }
 
         public void onException(Exception exception)

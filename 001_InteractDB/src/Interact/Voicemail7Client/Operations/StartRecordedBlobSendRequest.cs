@@ -2,6 +2,8 @@ namespace Fensatix.Interact.Server
 {
     using Fensatix.Interact.Server;
 
+    using System.Runtime.Serialization;
+
     /// <summary>
     /// Requests a Recorded Blob session (as opposed to streaming audio).  The response
     /// indicates how big the request 'chunks' are to shovel up the server.
@@ -35,12 +37,80 @@ namespace Fensatix.Interact.Server
             return "start_recorded_blob_send";
         }
 
+        /// <summary>
+        /// Getter for the json to send.
+        /// </summary>
+        /// <returns>request object to convert to json</returns>
+        protected override object getRequestJson()
+        {
+            var jsonRequest = new JSONRequest();
+            jsonRequest.sessionID = this.sessionId;
+            jsonRequest.totalRawBlobSize = this.totalRawBlobSize;
+            return jsonRequest;
+        }
+
+        /// <summary>
+        /// Getter for json data type.
+        /// </summary>
+        /// <returns>type of JSON result object</returns>
+        protected override System.Type getJsonResultType()
+        {
+            return typeof(JSONResult);
+        }
+
+        /// <summary>
+        /// Called with the response json: a retry delay while the server is busy, else the chunk size.
+        /// </summary>
+        /// <param name="obj">response json</param>
+        protected override void processResponseJson( object obj )
+        {
+            if (!(obj is JSONResult) || this.listener == null)
+            {
+                return;
+            }
+
+            var jsonResult = (JSONResult) obj;
+            if (jsonResult.retryDelayMS != 0)
+            {
+                this.listener.onRequestRetryNeeded(jsonResult.retryDelayMS);
+                return;
+            }
+
+            this.listener.onBlobSendReady(jsonResult.maxEncodedChunkSize);
+        }
+
         public override void onException( System.Exception exception )
         {
             if (this.listener != null)
             {
                 this.listener.onException(exception);
             }
+        }
+
+        /// <summary>
+        /// Object to serialize for request.
+        /// </summary>
+        [DataContract ]
+        protected class JSONRequest
+        {
+            [DataMember(Name = "sessionID") ]
+            internal long sessionID;
+
+            [DataMember(Name = "totalRawBlobSize") ]
+            internal long totalRawBlobSize;
+        }
+
+        /// <summary>
+        /// Object to deserialize the response into.
+        /// </summary>
+        [DataContract ]
+        public class JSONResult
+        {
+            [DataMember(Name = "retryDelayMS") ]
+            internal long retryDelayMS { get; set; }
+
+            [DataMember(Name = "maxEncodedChunkSize") ]
+            internal long maxEncodedChunkSize { get; set; }
         }
 
         /// <summary>
