@@ -52,7 +52,7 @@ namespace IPCInterface
         public static string HklmInteractSyncKeyName { get
         {
             string wow6432NodeIfNeeded = (Environment.Is64BitOperatingSystem ? @"Wow6432Node\" : @"");
-            return Path.Combine(@"HKEY_LOCAL_MACHINE\SOFTWARE", wow6432NodeIfNeeded, FensatixInteractSyncPath);
+            return @"HKEY_LOCAL_MACHINE\SOFTWARE\" + wow6432NodeIfNeeded + FensatixInteractSyncPath;
         }
         }
 

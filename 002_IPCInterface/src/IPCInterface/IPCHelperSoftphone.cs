@@ -31,7 +31,7 @@ namespace IPCInterface
             get
             {
                 string wow6432NodeIfNeeded = (Environment.Is64BitOperatingSystem ? @"Wow6432Node\" : @"");
-                return Path.Combine(@"HKEY_LOCAL_MACHINE\SOFTWARE", wow6432NodeIfNeeded, FensatixInteractSoftphonePath);
+                return @"HKEY_LOCAL_MACHINE\SOFTWARE\" + wow6432NodeIfNeeded + FensatixInteractSoftphonePath;
             }
         }
 

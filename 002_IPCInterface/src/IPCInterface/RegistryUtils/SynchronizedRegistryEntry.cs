@@ -90,7 +90,7 @@ namespace IPCInterface
             {
                 try
                 {
-                    if (Equals(value, _cached)) return;
+                    if (_isCached && Equals(value, _cached)) return;
                     Registry.SetValue(RegInteractSyncKey, _regKey, Convert.ToUInt32(value), RegistryValueKind.DWord);
                     _cached = value;
                     _isCached = true;
