@@ -50,8 +50,12 @@ voicemail.setSenderDisplay("Ada Lovelace");
 voicemail.setNew(true);
 voicemail.setAttachedAudioId(AudioDataGen.Create("example.raw", 500).getId());
 voicemail.Save();
-Console.WriteLine("Voicemail " + voicemail.getVoicemailId() + " from " + voicemail.getSenderDisplay() + " in " + directory.FullName
-    + ": new " + voicemail.getDisplayedAsNew() + ", audio " + voicemail.getAudioFile().Name + " (" + voicemail.getDurationMillis() + " ms), download needed " + voicemail.isAttachmentDownloadNeeded());
+using (var store = new VoicemailDbContext())
+{
+    var read = store.GetInboundVoicemailsForServer().Single(v => v.getBlobId() == 1001);
+    Console.WriteLine("Voicemail " + read.getVoicemailId() + " from " + read.getSenderDisplay() + " in " + directory.FullName
+        + ": new " + read.getDisplayedAsNew() + ", audio " + read.getAudioFile().Name + " (" + read.getDurationMillis() + " ms), download needed " + read.isAttachmentDownloadNeeded());
+}
 voicemail.Delete();
 
 if (args.Length < 2)
@@ -81,6 +85,8 @@ recipient.requestVoicemailAudio(entry.emailBlobID, listener);
 Console.WriteLine("  fetched audio: " + listener.Next());
 recipient.requestChangeVoicemailNewness(entry.emailBlobID, false, listener);
 Console.WriteLine("  marked read: " + listener.Next());
+recipient.requestChangeVoicemailNewness(entry.emailBlobID, true, listener);
+Console.WriteLine("  marked new: " + listener.Next());
 recipient.requestDeleteVoicemail(entry.emailBlobID, listener);
 Console.WriteLine("  deleted: " + listener.Next());
 recipient.shutdown();

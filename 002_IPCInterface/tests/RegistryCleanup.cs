@@ -29,11 +29,21 @@ namespace IPCInterface.Tests
             File.WriteAllText(Path.Combine(folder, name), value + Environment.NewLine);
         }
 
+        static void DeleteIfEmpty(RegistryKey root, string name)
+        {
+            using (var key = root.OpenSubKey(name))
+                if (key == null || key.SubKeyCount > 0 || key.ValueCount > 0)
+                    return;
+            root.DeleteSubKey(name);
+        }
+
         public void Dispose()
         {
             Registry.LocalMachine.DeleteSubKeyTree(SyncKey, false);
             Registry.LocalMachine.DeleteSubKeyTree(SoftphoneKey, false);
             Registry.CurrentUser.DeleteSubKeyTree(UserSyncKey, false);
+            DeleteIfEmpty(Registry.LocalMachine, @"SOFTWARE\Wow6432Node\Fensatix");
+            DeleteIfEmpty(Registry.CurrentUser, @"Software\Fensatix");
             foreach (var folder in new[] { SyncProgramData, SoftphoneProgramData })
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
