@@ -62,6 +62,18 @@ namespace IPCInterface.Tests
         {
             var settings = new OutlookPresenceSettings();
             settings.StartMonitoring();
+            try
+            {
+                ValueChangedComesOnceForEachRealChange(settings);
+            }
+            finally
+            {
+                settings.StopMonitoring();
+            }
+        }
+
+        static void ValueChangedComesOnceForEachRealChange(OutlookPresenceSettings settings)
+        {
             var presence = new Changes<OutlookPresenceSetting>(settings.DefaultPresenceSetting);
             var ignoreFree = new Changes<bool>(settings.ShouldIgnoreFree);
             settings.DefaultPresenceSetting.GetValue();

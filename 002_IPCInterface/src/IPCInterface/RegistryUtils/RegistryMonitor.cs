@@ -8,7 +8,9 @@ namespace IPCInterface.RegistryUtils
 {
     /// <summary>
     /// Watches the values under one registry key, whoever writes them. It reads them again at a short interval,
-    /// which works on every registry, Mono's included.
+    /// which works on every registry, Mono's included. It closes no key: Mono's registry keeps one in-memory
+    /// copy of a key for all its open handles, writes it to disk seconds later, and drops it when a handle of
+    /// that name is closed, so that a close would lose or hide what was just written.
     /// </summary>
     internal class RegistryMonitor
     {
@@ -18,6 +20,7 @@ namespace IPCInterface.RegistryUtils
         private readonly string _subKeyName;
         private readonly object _lock = new object();
         private Timer _timer;
+        private RegistryKey _key;
         private Dictionary<string, string> _values;
 
         public event EventHandler RegChanged;
@@ -38,8 +41,8 @@ namespace IPCInterface.RegistryUtils
 
         public bool DoesRegistryKeyExist()
         {
-            using (var key = _root.OpenSubKey(_subKeyName))
-                return key != null;
+            _key = _root.OpenSubKey(_subKeyName);
+            return _key != null;
         }
 
         public void Start()
@@ -59,6 +62,7 @@ namespace IPCInterface.RegistryUtils
                 if (_timer == null) return;
                 _timer.Dispose();
                 _timer = null;
+                _key = null;
             }
         }
 
@@ -88,16 +92,24 @@ namespace IPCInterface.RegistryUtils
         private Dictionary<string, string> ReadValues()
         {
             var values = new Dictionary<string, string>();
-            using (var key = _root.OpenSubKey(_subKeyName))
+            try
             {
-                if (key == null) return values;
-                foreach (var name in key.GetValueNames())
+                if (_key == null)
+                    _key = _root.OpenSubKey(_subKeyName);
+                if (_key == null) return values;
+                foreach (var name in _key.GetValueNames())
                 {
-                    var value = key.GetValue(name);
+                    var value = _key.GetValue(name);
                     values[name] = value is byte[] bytes ? BitConverter.ToString(bytes)
                         : value is string[] strings ? string.Join("\n", strings)
                         : Convert.ToString(value);
                 }
+            }
+            catch (Exception)
+            {
+                // the key was deleted: it is opened again once it exists
+                _key = null;
+                values.Clear();
             }
             return values;
         }

@@ -15,6 +15,7 @@ namespace IPCInterface
         private bool _started;
         private readonly string _regKey;
         private readonly T _defaultValue;
+        private readonly object _sync = new object();
 
         public static _SynchronizedRegistryEntry<bool> Create(string regKey, bool defaultValue)
         {
@@ -53,12 +54,15 @@ namespace IPCInterface
 
         private void OnRegChanged(object sender, EventArgs eventArgs)
         {
-            _isCached = false;
-            var oldValue = _cached;
-            var newVal = GetValue();
-            _isCached = true;
-            if (Equals(newVal, oldValue)) return;
-            RaiseRegChangedEvent();
+            lock (_sync)
+            {
+                _isCached = false;
+                var oldValue = _cached;
+                var newVal = GetValue();
+                _isCached = true;
+                if (Equals(newVal, oldValue)) return;
+                RaiseRegChangedEvent();
+            }
         }
 
         private void RaiseRegChangedEvent()
@@ -88,6 +92,7 @@ namespace IPCInterface
 
             public override void SetValue(bool value)
             {
+                lock (_sync)
                 try
                 {
                     if (_isCached && Equals(value, _cached)) return;
@@ -125,6 +130,7 @@ namespace IPCInterface
 
             public override void SetValue(string value)
             {
+                lock (_sync)
                 try
                 {
                     if (Equals(value, _cached)) return;
