@@ -198,9 +198,10 @@ namespace Fensatix.Interact.Server
                     }
                     var retryAt = DateTime.UtcNow.AddMilliseconds(retryDelayMs);
                     Trace.Instance.TraceVerbose(operation + " retries in " + retryDelayMs + " ms");
-                    while (enabled && DateTime.UtcNow < retryAt)
+                    TimeSpan remaining;
+                    while (enabled && (remaining = retryAt - DateTime.UtcNow) > TimeSpan.Zero)
                     {
-                        Monitor.Wait(sync, retryAt - DateTime.UtcNow);
+                        Monitor.Wait(sync, remaining);
                     }
                     if (enabled)
                     {
