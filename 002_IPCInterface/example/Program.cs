@@ -38,7 +38,10 @@ static class Program
             settings.StartMonitoring();
             Console.WriteLine("Default presence setting: " + settings.DefaultPresenceSetting.GetValue());
             var changed = new ManualResetEventSlim();
-            settings.DefaultPresenceSetting.ValueChanged += (sender, e) => changed.Set();
+            settings.DefaultPresenceSetting.ValueChanged += (sender, e) =>
+            {
+                if (settings.DefaultPresenceSetting.GetValue() == OutlookPresenceSetting.OnVacation) changed.Set();
+            };
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\Fensatix\Interact Sync", "DefaultPresenceSetting", "OnVacation");
             Console.WriteLine(changed.Wait(5000)
                 ? "Changed behind the monitor to: " + settings.DefaultPresenceSetting.GetValue()

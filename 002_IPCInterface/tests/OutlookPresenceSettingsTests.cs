@@ -76,17 +76,18 @@ namespace IPCInterface.Tests
         {
             var presence = new Changes<OutlookPresenceSetting>(settings.DefaultPresenceSetting);
             var ignoreFree = new Changes<bool>(settings.ShouldIgnoreFree);
-            settings.DefaultPresenceSetting.GetValue();
-            settings.ShouldIgnoreFree.GetValue();
+            // lets the event of StartMonitoring's default write pass
+            presence.Settle();
+            ignoreFree.Settle();
 
             settings.DefaultPresenceSetting.SetValue(OutlookPresenceSetting.Busy);
-            Assert.Equal(1, presence.Settle());
+            Assert.Equal((1, 0), (presence.Settle(), ignoreFree.Settle()));
             Assert.Equal("Busy", Registry.GetValue(Key, "DefaultPresenceSetting", null));
             settings.DefaultPresenceSetting.SetValue(OutlookPresenceSetting.Busy);
             Assert.Equal(0, presence.Settle());
 
             Registry.SetValue(Key, "DefaultPresenceSetting", "AtHome");
-            Assert.Equal(1, presence.Settle());
+            Assert.Equal((1, 0), (presence.Settle(), ignoreFree.Settle()));
             Assert.Equal(OutlookPresenceSetting.AtHome, settings.DefaultPresenceSetting.GetValue());
 
             settings.ShouldIgnoreFree.SetValue(false);

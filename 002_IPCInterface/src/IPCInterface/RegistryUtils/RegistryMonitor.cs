@@ -7,10 +7,11 @@ using Microsoft.Win32;
 namespace IPCInterface.RegistryUtils
 {
     /// <summary>
-    /// Watches the values under one registry key, whoever writes them. It reads them again at a short interval,
-    /// which works on every registry, Mono's included. It closes no key: Mono's registry keeps one in-memory
-    /// copy of a key for all its open handles, writes it to disk seconds later, and drops it when a handle of
-    /// that name is closed, so that a close would lose or hide what was just written.
+    /// Watches the values under one registry key. It reads them again at a short interval, which works on every
+    /// registry; under Mono only this process's writes are seen, as Mono keeps each process's own copy of a key.
+    /// It closes no key: Mono's registry keeps one in-memory copy of a key for all its open handles, writes it to
+    /// disk seconds later, and drops it when a handle of that name is closed, so that a close would lose or hide
+    /// what was just written.
     /// </summary>
     internal class RegistryMonitor
     {

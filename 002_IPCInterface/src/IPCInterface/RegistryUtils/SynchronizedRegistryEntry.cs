@@ -40,6 +40,7 @@ namespace IPCInterface
             _monitor = new RegistryUtils.RegistryMonitor(RegInteractSyncKey);
             if (!_monitor.DoesRegistryKeyExist())
                 SetValue(_defaultValue);
+            GetValue();
             _monitor.RegChanged += OnRegChanged;
             _monitor.Start();
             _started = true;
