@@ -58,5 +58,20 @@ namespace InteractDB.Tests
                 Assert.Equal("Dark", db.UserSettings.Single(s => s.UserName == "201" && s.Key == "Theme").Value);
             }
         }
+
+        [Fact]
+        public void TheUserSettingsMigrationsTargetModelMapsEachEntityAsTheContextDoes()
+        {
+            using (var db = new InteractDbContext(DatabasePath))
+            {
+                foreach (var entity in new InteractDB.Migrations.AddUserSettingsCase35427().TargetModel.GetEntityTypes())
+                {
+                    var current = db.Model.FindEntityType(entity.Name);
+                    Assert.Equal(current.GetTableName(), entity.GetTableName());
+                    Assert.All(entity.GetProperties(), p => Assert.NotNull(current.FindProperty(p.Name)));
+                    Assert.All(entity.GetNavigations(), n => Assert.NotNull(current.FindNavigation(n.Name)));
+                }
+            }
+        }
     }
 }

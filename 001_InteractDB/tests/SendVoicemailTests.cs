@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Fensatix.Interact.Server;
 using VoicemailStub;
@@ -55,6 +57,30 @@ namespace InteractDB.Tests
             listener.Next<RecordingListener.Sent>();
             sender.shutdown();
             Assert.Equal(Bytes(recording.Concat(attachment).ToArray()), Newest("402").Item2);
+        }
+
+        [Fact]
+        public void ARecordingSentWithoutAListenerIsSentWithoutAnError()
+        {
+            var log = new StringWriter();
+            var trace = new TextWriterTraceListener(log);
+            Trace.Listeners.Add(trace);
+            try
+            {
+                var sender = stub.Dispatcher("410");
+                sender.requestSendVoicemail(stub.Wav("unheard.wav", 16000, VoicemailServerFixture.Samples(100)), null, new[] { "411" }, null);
+                var listener = new RecordingListener();
+                sender.requestVoicemailList(listener);
+                listener.Next<RecordingListener.List>();
+                sender.shutdown();
+            }
+            finally
+            {
+                Trace.Listeners.Remove(trace);
+            }
+
+            Assert.DoesNotContain("NullReferenceException", log.ToString());
+            Assert.Equal("410", Newest("411").Item1.senderExtension);
         }
 
         [Fact]

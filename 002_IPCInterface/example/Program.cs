@@ -1,5 +1,5 @@
 // The IPCInterface example: install facts, arguments, exceptions and a watched presence setting.
-// It writes install values of its own to the registry and ProgramData, and removes them at the end.
+// It writes install values of its own to the registry and ProgramData, and at the end puts back what was there before.
 //   mono 002_IPCInterface/example/bin/Debug/net48/IPCInterfaceExample.exe /dialNumber=201 /showMainWindow=
 using System;
 using System.Collections.Generic;
@@ -10,16 +10,66 @@ using Microsoft.Win32;
 
 static class Program
 {
+    const string UserSyncKeyName = @"HKEY_CURRENT_USER\Software\Fensatix\Interact Sync";
+
+    // How to put back each registry value and file that the example changes, and each key and folder that it makes.
+    static readonly List<Action> restore = new List<Action>();
+
+    static void RememberValue(string keyName, string name)
+    {
+        RegistryKey root = keyName.StartsWith(@"HKEY_LOCAL_MACHINE\") ? Registry.LocalMachine : Registry.CurrentUser;
+        string subKeyName = keyName.Substring(keyName.IndexOf('\\') + 1);
+        using (var key = root.OpenSubKey(subKeyName))
+        {
+            if (key == null)
+            {
+                restore.Add(() => root.DeleteSubKeyTree(subKeyName, false));
+                return;
+            }
+            object old = key.GetValue(name);
+            RegistryValueKind kind = old == null ? RegistryValueKind.Unknown : key.GetValueKind(name);
+            restore.Add(() =>
+            {
+                using (var changed = root.OpenSubKey(subKeyName, true))
+                    if (old == null) changed.DeleteValue(name, false);
+                    else changed.SetValue(name, old, kind);
+            });
+        }
+    }
+
+    static void SetValue(string keyName, string name, object value, RegistryValueKind kind)
+    {
+        RememberValue(keyName, name);
+        Registry.SetValue(keyName, name, value, kind);
+    }
+
+    static void WriteFile(string path, string text)
+    {
+        string folder = Path.GetDirectoryName(path);
+        if (!Directory.Exists(folder))
+            restore.Add(() => Directory.Delete(folder, true));
+        else if (File.Exists(path))
+        {
+            string old = File.ReadAllText(path);
+            restore.Add(() => File.WriteAllText(path, old));
+        }
+        else
+            restore.Add(() => File.Delete(path));
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(path, text);
+    }
+
     static void Main(string[] args)
     {
         string syncFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Fensatix\Interact Sync");
-        Registry.SetValue(IPCHelper.HklmInteractSyncKeyName, "SyncInstallRevision", 316000, RegistryValueKind.DWord);
-        Registry.SetValue(IPCHelper.HklmInteractSyncKeyName, "ChromeExtensionRelease", "PRODUCTION");
-        Registry.SetValue(IPCHelperSoftphone.HklmInteractSoftphoneKeyName, "Version", "5.0.6.0");
-        Registry.SetValue(IPCHelperSoftphone.HklmInteractSoftphoneKeyName, "SoftphoneApiRevision", "5.0.4.0000");
-        Directory.CreateDirectory(syncFolder);
-        File.WriteAllText(Path.Combine(syncFolder, "Version"), "4.2.0.316000");
+        SetValue(IPCHelper.HklmInteractSyncKeyName, "SyncInstallRevision", 316000, RegistryValueKind.DWord);
+        SetValue(IPCHelper.HklmInteractSyncKeyName, "ChromeExtensionRelease", "PRODUCTION", RegistryValueKind.String);
+        SetValue(IPCHelperSoftphone.HklmInteractSoftphoneKeyName, "Version", "5.0.6.0", RegistryValueKind.String);
+        SetValue(IPCHelperSoftphone.HklmInteractSoftphoneKeyName, "SoftphoneApiRevision", "5.0.4.0000", RegistryValueKind.String);
+        WriteFile(Path.Combine(syncFolder, "Version"), "4.2.0.316000");
+        RememberValue(IPCHelper.HklmInteractSyncKeyName, "FeatureSetRevision");
         IPCHelper.SetInstalledSyncFeatureSetRevision(404000);
+        RememberValue(UserSyncKeyName, "DefaultPresenceSetting");
         try
         {
             Console.WriteLine("Interact Sync " + IPCHelper.GetInstalledSyncVersion() + ", install revision " + IPCHelper.GetSyncInstallRevision()
@@ -42,7 +92,7 @@ static class Program
             {
                 if (settings.DefaultPresenceSetting.GetValue() == OutlookPresenceSetting.OnVacation) changed.Set();
             };
-            Registry.SetValue(@"HKEY_CURRENT_USER\Software\Fensatix\Interact Sync", "DefaultPresenceSetting", "OnVacation");
+            Registry.SetValue(UserSyncKeyName, "DefaultPresenceSetting", "OnVacation");
             Console.WriteLine(changed.Wait(5000)
                 ? "Changed behind the monitor to: " + settings.DefaultPresenceSetting.GetValue()
                 : "No change seen");
@@ -52,10 +102,8 @@ static class Program
         }
         finally
         {
-            Registry.LocalMachine.DeleteSubKeyTree(IPCHelper.HklmInteractSyncKeyName.Substring(@"HKEY_LOCAL_MACHINE\".Length), false);
-            Registry.LocalMachine.DeleteSubKeyTree(IPCHelperSoftphone.HklmInteractSoftphoneKeyName.Substring(@"HKEY_LOCAL_MACHINE\".Length), false);
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Fensatix\Interact Sync", false);
-            Directory.Delete(syncFolder, true);
+            for (int i = restore.Count - 1; i >= 0; i--)
+                restore[i]();
         }
     }
 }

@@ -299,7 +299,7 @@ namespace InteractDB.Migrations
 
 
 
-                b.Property<bool>("IsMappingTab");
+                b.Property<bool>(StringTable.GetString(11840));
 
 
 
@@ -312,7 +312,7 @@ namespace InteractDB.Migrations
                 b.HasKey(StringTable.GetString(14442));
 
 
-                b.ToTable("UserSettings");
+                b.ToTable(StringTable.GetString(9534));
             });
 
 
@@ -405,7 +405,7 @@ namespace InteractDB.Migrations
 
                 b.HasKey(StringTable.GetString(15144), StringTable.GetString(15694));
 
-                b.ToTable("__EFMigrationsHistory");
+                b.ToTable(StringTable.GetString(11899));
             });
 
 
@@ -454,7 +454,7 @@ namespace InteractDB.Migrations
 
             modelBuilder.Entity(StringTable.GetString(11127), b =>
             {
-                b.HasOne(StringTable.GetString(11050), "UserSettings")
+                b.HasOne(StringTable.GetString(11050), StringTable.GetString(9534))
                     .WithMany()
                     .HasForeignKey(StringTable.GetString(10360))
                     .OnDelete(DeleteBehavior.Cascade);

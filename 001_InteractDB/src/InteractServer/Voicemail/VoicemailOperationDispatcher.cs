@@ -169,7 +169,10 @@ namespace Fensatix.Interact.Server
 
 			public void onVoicemailListFetch(VoicemailListEntry[] voicemailList, int voicemailFull)
 			{
-				((VoicemailListListener)Listener).onVoicemailListFetch(voicemailList, voicemailFull);
+				if (Listener != null)
+				{
+					((VoicemailListListener)Listener).onVoicemailListFetch(voicemailList, voicemailFull);
+				}
 				Processor.onOperationComplete(GetOperation(), true);
 			}
 		}
@@ -230,7 +233,10 @@ namespace Fensatix.Interact.Server
 
 			public void onVoicemailSent()
 			{
-				((VoicemailSendListener)Listener).onVoicemailSent();
+				if (Listener != null)
+				{
+					((VoicemailSendListener)Listener).onVoicemailSent();
+				}
 				Processor.onOperationComplete(GetOperation(), true);
 			}
 		}

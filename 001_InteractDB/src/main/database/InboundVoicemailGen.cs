@@ -112,6 +112,7 @@ public bool isAttachedAudioIdNull()
 
 public virtual void setAttachedAudioIdNull()
 {
+_AttachedAudioId = 0;
 attachedAudioIdIsNull=true;
 isDirty = true;
 }

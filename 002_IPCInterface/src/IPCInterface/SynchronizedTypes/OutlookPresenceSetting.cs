@@ -72,7 +72,7 @@ namespace IPCInterface
 
         public static OutlookPresenceSetting IdToSetting(string id)
         {
-            return string.IsNullOrEmpty(id) ? IDToSettingMapping[DefaultId] : IDToSettingMapping[id];
+            return !string.IsNullOrEmpty(id) && IDToSettingMapping.TryGetValue(id, out var setting) ? setting : IDToSettingMapping[DefaultId];
         }
 
         public static string SettingToId(OutlookPresenceSetting setting)

@@ -96,7 +96,13 @@ namespace Fensatix.Interact.Server
             {
                 int amount = Math.Min(remaining, SLICE_SIZE);
                 byte[] audioToAdd = new byte[amount];
-                stream.read(audioToAdd, 0, amount);
+                amount = stream.read(audioToAdd, 0, amount);
+                if (amount <= 0)
+                {
+                    break;
+                }
+
+                Array.Resize(ref audioToAdd, amount);
                 this.append(audioToAdd);
                 remaining -= amount;
             }
