@@ -111,8 +111,7 @@ namespace Fensatix.Interact.Server
         public override bool Delete()
         {
             setAttachedAudioIdNull();
-            bool ret = base.Delete();
-            return ret;
+            return base.Delete();
         }
 
         public FileInfo getAudioFile()
@@ -143,7 +142,7 @@ namespace Fensatix.Interact.Server
             AudioData ad = getAudioData();
             if (ad != null)
             {
-                bool d = ad.Delete();
+                ad.Delete();
             }
             cachedAudioData = null;
             cachedAudioFile = null;
@@ -155,7 +154,7 @@ namespace Fensatix.Interact.Server
             AudioData ad = getAudioData();
             if (ad != null)
             {
-                bool d = ad.Delete();
+                ad.Delete();
             }
             cachedAudioData = null;
             cachedAudioFile = null;

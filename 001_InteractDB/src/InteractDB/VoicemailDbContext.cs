@@ -80,7 +80,7 @@ namespace Strings {
                     // Use WAL to improve DB performance
                     using(var command = connection.CreateCommand()) {
                         command.CommandText = $"PRAGMA journal_mode={TableNames.GetJournalMode()};";
-                        var rows = command.ExecuteNonQuery();
+                        command.ExecuteNonQuery();
                     }
                 };
                 return connection;
@@ -120,7 +120,7 @@ namespace Strings {
             insert._ServerGuid = ServerGuid;
             lock(_LockObject) {
                 //Insert the data to DB
-                var entityEntry = Add(insert);
+                Add(insert);
 
                 //Commit the changes
                 SaveChangesLocked();
@@ -140,7 +140,7 @@ namespace Strings {
             insert._ServerGuid = ServerGuid;
             lock(_LockObject) {
                 //Insert the data to DB
-                var entityEntry = Add(insert);
+                Add(insert);
 
                 //Commit the changes
                 SaveChangesLocked();
@@ -153,7 +153,7 @@ namespace Strings {
         internal void SaveChangesLocked() {
             lock(_LockObject) {
                 //Commit the changes
-                int result = SaveChanges();
+                SaveChanges();
             }
         }
 
@@ -180,7 +180,7 @@ namespace Strings {
         internal void RemoveEntity(object modified) {
             lock(_LockObject) {
                 //Remove the data from DB
-                var entityEntry = Remove(modified);
+                Remove(modified);
 
                 //Commit the changes
                 SaveChangesLocked();

@@ -11,12 +11,12 @@ namespace InteractDB.Migrations
 	{
 		protected override void Up(MigrationBuilder migrationBuilder)
 		{
-			migrationBuilder.AddColumn<string>(Strings.StringTable.GetString(11285), Strings.StringTable.GetString(9623), (string)null, default(bool?), default(int?), false, (string)null, true, null, (string)null, (string)null);
+			migrationBuilder.AddColumn<string>(Strings.StringTable.GetString(11285), Strings.StringTable.GetString(9623), null, default(bool?), default(int?), false, null, true, null, null, null);
 		}
 
 		protected override void Down(MigrationBuilder migrationBuilder)
 		{
-			migrationBuilder.DropColumn(Strings.StringTable.GetString(11285), Strings.StringTable.GetString(9623), (string)null);
+			migrationBuilder.DropColumn(Strings.StringTable.GetString(11285), Strings.StringTable.GetString(9623), null);
 		}
 
 		protected override void BuildTargetModel(ModelBuilder modelBuilder)
@@ -101,21 +101,21 @@ namespace InteractDB.Migrations
 			});
 			modelBuilder.Entity(Strings.StringTable.GetString(10738), delegate(Microsoft.EntityFrameworkCore.Metadata.Builders.EntityTypeBuilder b)
 			{
-				b.HasOne(Strings.StringTable.GetString(10963), (string)null).WithMany((string)null).HasForeignKey(Strings.StringTable.GetString(9764));
-				b.HasOne(Strings.StringTable.GetString(10803), (string)null).WithMany((string)null).HasForeignKey(Strings.StringTable.GetString(9892));
-				b.HasOne(Strings.StringTable.GetString(11127), (string)null).WithMany((string)null).HasForeignKey(Strings.StringTable.GetString(9996)).OnDelete(DeleteBehavior.Cascade);
+				b.HasOne(Strings.StringTable.GetString(10963), null).WithMany(null).HasForeignKey(Strings.StringTable.GetString(9764));
+				b.HasOne(Strings.StringTable.GetString(10803), null).WithMany(null).HasForeignKey(Strings.StringTable.GetString(9892));
+				b.HasOne(Strings.StringTable.GetString(11127), null).WithMany(null).HasForeignKey(Strings.StringTable.GetString(9996)).OnDelete(DeleteBehavior.Cascade);
 			});
 			modelBuilder.Entity(Strings.StringTable.GetString(10878), delegate(Microsoft.EntityFrameworkCore.Metadata.Builders.EntityTypeBuilder b)
 			{
-				b.HasOne(Strings.StringTable.GetString(10803), (string)null).WithOne((string)null).HasForeignKey(Strings.StringTable.GetString(10878), Strings.StringTable.GetString(10120));
+				b.HasOne(Strings.StringTable.GetString(10803), null).WithOne(null).HasForeignKey(Strings.StringTable.GetString(10878), Strings.StringTable.GetString(10120));
 			});
 			modelBuilder.Entity(Strings.StringTable.GetString(10963), delegate(Microsoft.EntityFrameworkCore.Metadata.Builders.EntityTypeBuilder b)
 			{
-				b.HasOne(Strings.StringTable.GetString(10738), (string)null).WithMany((string)null).HasForeignKey(Strings.StringTable.GetString(10236));
+				b.HasOne(Strings.StringTable.GetString(10738), null).WithMany(null).HasForeignKey(Strings.StringTable.GetString(10236));
 			});
 			modelBuilder.Entity(Strings.StringTable.GetString(11127), delegate(Microsoft.EntityFrameworkCore.Metadata.Builders.EntityTypeBuilder b)
 			{
-				b.HasOne(Strings.StringTable.GetString(11050), (string)null).WithMany((string)null).HasForeignKey(Strings.StringTable.GetString(10360)).OnDelete(DeleteBehavior.Cascade);
+				b.HasOne(Strings.StringTable.GetString(11050), null).WithMany(null).HasForeignKey(Strings.StringTable.GetString(10360)).OnDelete(DeleteBehavior.Cascade);
 			});
 		}
 	}

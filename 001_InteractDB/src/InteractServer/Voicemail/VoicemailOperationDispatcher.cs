@@ -86,7 +86,7 @@ namespace Fensatix.Interact.Server
 				operationListener);
 			operationListener.SetOperation(operation);
 
-			bool enq = enqueueOperation(operation);
+			enqueueOperation(operation);
 		}
 
 		public void requestDeleteVoicemail(long emailBlobId, VoicemailDeletionListener listener)
@@ -99,7 +99,7 @@ namespace Fensatix.Interact.Server
 				operationListener);
 			operationListener.SetOperation(operation);
 
-			bool enq = enqueueOperation(operation);
+			enqueueOperation(operation);
 		}
 
 		public void requestSendVoicemail(
@@ -118,7 +118,7 @@ namespace Fensatix.Interact.Server
 				operationListener);
 			operationListener.SetOperation(operation);
 
-			bool enq = enqueueOperation(operation);
+			enqueueOperation(operation);
 		}
 
 		public void shutdown()

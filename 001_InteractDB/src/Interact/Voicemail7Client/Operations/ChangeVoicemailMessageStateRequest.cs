@@ -80,8 +80,6 @@ public class ChangeVoicemailMessageStateRequest : VoicemailSrpcRequest
 	{
 		if (obj is JSONResult)
 		{
-			JSONResult result = (JSONResult) obj;
-
 			if (this.listener != null)
 			{
 				switch (this.newMessageState)

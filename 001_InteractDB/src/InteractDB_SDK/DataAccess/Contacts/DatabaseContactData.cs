@@ -83,7 +83,7 @@ namespace InteractDB.DataAccess.Contacts {
             get {
                 lock (impl.DBLock)
                 {
-                    return ((ReadonlySourceAccountData)Source).Group;
+                    return Source.Group;
                 }
             }
         }
