@@ -59,7 +59,7 @@ namespace Fensatix.Interact.Server
             this.recipientExtensions = recipientExtensions;
             this.listener = listener;
             this.fileToSend = new SliceBuffer();
-            this.convertSampleRate16kz();
+            this.convertSampleRate16kHz();
         }
 
         protected override void start()
@@ -68,7 +68,7 @@ namespace Fensatix.Interact.Server
             request.start();
         }
 
-        private void convertSampleRate16kz()
+        private void convertSampleRate16kHz()
         {
             this.fileToSend.appendByCopy(readSamples16kHz(this.recordedAudioFile));
             if (this.attachmentAudioFile != null)

@@ -13,8 +13,8 @@ namespace InteractDB.DataAccess.Contacts {
         List<DatabaseContactPhoneNumberData> phoneNumbers;
         ContactPhoneNumber default_number;
         List<DatabaseContactPhoneNumberData> Phones_ => phoneNumbers ?? (phoneNumbers = LoadPhoneNumbers());
-        List<DatabaseContactPhoneNumberData> LoadPhoneNumbers() { lock (impl.DBLock) return Load_(); }
-        List<DatabaseContactPhoneNumberData> Load_() {
+        List<DatabaseContactPhoneNumberData> LoadPhoneNumbers() { lock (impl.DBLock) return LoadPhoneNumbers_(); }
+        List<DatabaseContactPhoneNumberData> LoadPhoneNumbers_() {
             if (contact.PhoneNumbers == null)
                 return new List<DatabaseContactPhoneNumberData>();
             return contact.PhoneNumbers.ToList()
@@ -93,9 +93,9 @@ namespace InteractDB.DataAccess.Contacts {
         public ReadonlyContactPhoneNumberData AddPhoneNumber(CommonPhoneNumberFormat parameters) {
             if(string.IsNullOrEmpty(parameters.PhoneNumber))
                 throw new MissingPhoneNumberNumberException(parameters);
-            lock (impl.DBLock) { return Add_(parameters); }
+            lock (impl.DBLock) { return AddPhoneNumber_(parameters); }
         }
-        ReadonlyContactPhoneNumberData Add_(CommonPhoneNumberFormat parameters) {
+        ReadonlyContactPhoneNumberData AddPhoneNumber_(CommonPhoneNumberFormat parameters) {
             var ent = impl.AddContactPhoneNumber(parameters);
             if (contact.PhoneNumbers == null) contact.PhoneNumbers = new List<ContactPhoneNumber>();
             contact.PhoneNumbers.Add(ent.Entity);
