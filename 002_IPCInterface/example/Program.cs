@@ -62,13 +62,13 @@ static class Program
     static void Main(string[] args)
     {
         string syncFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Fensatix\Interact Sync");
-        SetValue(IPCHelper.HklmInteractSyncKeyName, "SyncInstallRevision", 316000, RegistryValueKind.DWord);
-        SetValue(IPCHelper.HklmInteractSyncKeyName, "ChromeExtensionRelease", "PRODUCTION", RegistryValueKind.String);
+        SetValue(IPCHelper.HklmInteractSyncKeyName, "SyncInstallRevision", IPCHelper.RequiredSyncInstallRevision, RegistryValueKind.DWord);
+        SetValue(IPCHelper.HklmInteractSyncKeyName, "ChromeExtensionRelease", IPCHelper.RequiredChromeExtensionRelease, RegistryValueKind.String);
         SetValue(IPCHelperSoftphone.HklmInteractSoftphoneKeyName, "Version", "5.0.6.0", RegistryValueKind.String);
         SetValue(IPCHelperSoftphone.HklmInteractSoftphoneKeyName, "SoftphoneApiRevision", "5.0.4.0000", RegistryValueKind.String);
         WriteFile(Path.Combine(syncFolder, "Version"), "4.2.0.316000");
         RememberValue(IPCHelper.HklmInteractSyncKeyName, "FeatureSetRevision");
-        IPCHelper.SetInstalledSyncFeatureSetRevision(404000);
+        IPCHelper.SetInstalledSyncFeatureSetRevision(IPCHelper.RequiredSyncFeatureSetRevision);
         RememberValue(UserSyncKeyName, "DefaultPresenceSetting");
         try
         {
